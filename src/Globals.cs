@@ -332,6 +332,7 @@ public class Globals : MonoBehaviour {
 	}
 	
 	void FacebookLogin() {
+		Facebook.instance.login(FacebookLoginEvent, FacebookLoginFailedEvent);
 	}
 	
 	/// <summary>

@@ -407,8 +407,10 @@ public class UnitControlManager : MonoBehaviour
 		dragGesture.OnDragEnd -= OnDragEnd;
 		rotateGesture.OnRotationBegin -= OnRotateBegin;
 		rotateGesture.OnRotationMove -= OnRotateMove;
+		rotateGesture.OnRotationEnd -= OnRotateEnd;
 		pinchGesture.OnPinchBegin -= OnPinchBegin;
 		pinchGesture.OnPinchMove -= OnPinchMove;
+		pinchGesture.OnPinchEnd -= OnPinchEnd;
 		Messenger<UnitOrderTypes,int>.RemoveListener("unitcontrol_menu_order",OnContextMenuOrder);
 	}
 	

@@ -1,0 +1,4 @@
+public class MissionObjective
+{
+	public bool objectiveOptional;
+}

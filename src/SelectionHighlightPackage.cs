@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SelectionHighlightPackage
+{
+	public bool showHighlight;
+	public Vector3 position;
+}
