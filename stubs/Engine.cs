@@ -252,6 +252,17 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
 
+		/// Ends everything, kept-on-load objects too, and clears time and input: a fresh start.
+		public static void Reset()
+		{
+			Invoke(() => { foreach (GameObject go in objects.ToArray()) if (go.transform.parent == null) DestroyNow(go); });
+			objects.Clear();
+			destroyQueue.Clear();
+			Exceptions.Clear();
+			Time.timeScale = 1f;
+			Input.Reset();
+		}
+
 		/// Runs the action as the main thread does: task continuations it starts are queued and
 		/// run on this thread after it, as Unity's main thread would.
 		public static void Invoke(Action action)

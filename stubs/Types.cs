@@ -129,6 +129,8 @@ namespace UnityEngine
 		public static void SetAxis(string name, float value) { axes[name] = value; }
 
 		internal static void EndFrame() { released.Clear(); }
+
+		internal static void Reset() { held.Clear(); released.Clear(); axes.Clear(); fingers.Clear(); }
 	}
 
 	public static class Screen
