@@ -82,13 +82,19 @@ public class GlobalsTests : GameTest
 		Assert.Equal(90, Cloud("77").Get<int>("cepCampaignScore"));
 	}
 
+	/// Player "5" has a local save and a cloud save; the game boots.
+	static void LocalAndCloud(string local, string cloud, int? cepBonus = null)
+	{
+		Prefs("playerID", "5");
+		Prefs("player", local);
+		CloudRecord("5", cloud, cepBonus);
+		Boot();
+	}
+
 	[Fact]
 	public void A_better_cloud_save_replaces_a_fresh_local_one()
 	{
-		Prefs("playerID", "5");
-		Prefs("player", SaveWith(cep: 0, totalCep: 0, campaignCep: 0));
-		CloudRecord("5", SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
-		Boot();
+		LocalAndCloud(SaveWith(cep: 0, totalCep: 0, campaignCep: 0), SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
 		Engine.Frame();
 		Assert.Equal(900, Stats.playerCEP);
 		Assert.Contains("<playerCEP>900</playerCEP>", PlayerPrefs.GetString("player", ""));
@@ -97,10 +103,7 @@ public class GlobalsTests : GameTest
 	[Fact]
 	public void A_better_cloud_save_over_a_played_one_asks_and_applies_only_when_confirmed()
 	{
-		Prefs("playerID", "5");
-		Prefs("player", SaveWith(cep: 300, totalCep: 400, campaignCep: 100));
-		CloudRecord("5", SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
-		Boot();
+		LocalAndCloud(SaveWith(cep: 300, totalCep: 400, campaignCep: 100), SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
 		Engine.Frame(40);
 		Assert.Equal(300, Stats.playerCEP);
 		Assert.Equal("Load Cloud Save", Text("Label"));
@@ -111,22 +114,17 @@ public class GlobalsTests : GameTest
 	[Fact]
 	public void A_local_save_as_good_as_the_cloud_one_stays()
 	{
-		Prefs("playerID", "5");
-		Prefs("player", SaveWith(cep: 300, totalCep: 1200, campaignCep: 100));
-		CloudRecord("5", SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
-		Boot();
+		LocalAndCloud(SaveWith(cep: 300, totalCep: 1200, campaignCep: 100), SaveWith(cep: 900, totalCep: 1200, campaignCep: 300));
 		Engine.Frame(40);
 		Assert.Equal(300, Stats.playerCEP);
+		Assert.Contains("Log Local save is newer or equal to cloud save", logs);
 		Assert.False(Active("SelectionDialog"));
 	}
 
 	[Fact]
 	public void A_cloud_cep_bonus_is_granted_once_and_cleared_on_the_server()
 	{
-		Prefs("playerID", "5");
-		Prefs("player", SaveWith(cep: 300, totalCep: 1200, campaignCep: 100));
-		CloudRecord("5", SaveWith(cep: 0, totalCep: 0, campaignCep: 0), cepBonus: 50);
-		Boot();
+		LocalAndCloud(SaveWith(cep: 300, totalCep: 1200, campaignCep: 100), SaveWith(cep: 0, totalCep: 0, campaignCep: 0), cepBonus: 50);
 		Engine.Frame();
 		Assert.Equal(350, Stats.playerCEP);
 		Assert.Equal("You have been awarded bonus CEP!", Text("Message"));
