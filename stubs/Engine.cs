@@ -143,16 +143,7 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>() where T : class
 		{
-			var list = new List<T>();
-			Collect(this, list);
-			return list.ToArray();
-		}
-
-		static void Collect<T>(GameObject go, List<T> list) where T : class
-		{
-			if (!go.activeInHierarchy) return;
-			foreach (Component c in go.components) if (c is T) list.Add(c as T);
-			foreach (Transform child in go.transform.children) Collect(child.gameObject, list);
+			return this.GetComponentsInChildrenAll().Where(t => t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.components.OfType<T>()).ToArray();
 		}
 
 		public Animation animation { get { return GetComponent<Animation>(); } }
@@ -200,7 +191,7 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public Animation animation { get { return gameObject.GetComponent<Animation>(); } }
+		public Animation animation { get { return gameObject.animation; } }
 		public Camera camera { get { return gameObject.GetComponent<Camera>(); } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }

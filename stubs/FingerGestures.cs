@@ -131,8 +131,7 @@ public abstract class TwoFingerRecognizer : GestureRecognizer
 			return;
 		}
 		Vector2 a = touches.Values.First(), b = touches.Values.Last();
-		Position = (a + b);
-		Position = new Vector2(Position.x / 2, Position.y / 2);
+		Position = new Vector2((a.x + b.x) / 2, (a.y + b.y) / 2);
 		float value = Measure(a, b);
 		if (fingersBefore != 2) { startValue = lastValue = value; return; }
 		if (!IsActive)

@@ -58,11 +58,11 @@ namespace UnityEngine
 
 	public static class TransformTree
 	{
-		/// Every transform under a GameObject, itself first, active or not.
+		/// Every transform under a GameObject, itself first, then depth first, active or not.
 		public static List<Transform> GetComponentsInChildrenAll(this GameObject go)
 		{
 			var list = new List<Transform> { go.transform };
-			for (int i = 0; i < list.Count; i++) list.AddRange(list[i].children);
+			foreach (Transform child in go.transform.children) list.AddRange(child.gameObject.GetComponentsInChildrenAll());
 			return list;
 		}
 	}

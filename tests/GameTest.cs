@@ -55,6 +55,7 @@ public abstract class GameTest : IDisposable
 	protected static TCTUIController UI { get { return GameObject.Find("UI Root (3D)").GetComponent<TCTUIController>(); } }
 	protected static PlayerStats Stats { get { return Globals.myPlayerStats; } }
 	protected static void Send(string method, object arg = null) { Program.Send("UI Root (3D)", method, arg); }
+	protected static void Key(string name) { Program.Run(new List<string> { "key", name }); }
 	protected static void Click(string name) { Program.Send(name, "OnClick", null); }
 	protected static bool Active(string name) { return GameObject.Find(name) != null; }
 	protected static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }

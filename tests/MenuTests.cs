@@ -147,9 +147,9 @@ public class MenuTests : GameTest
 		Click("Quality2");
 		Assert.Equal(4, Globals.qualityLevel);
 		Assert.Equal(new[] { false, false, true }, UI.QualityButtonCheckmarks.Select(c => c.enabled));
-		Program.Run(new System.Collections.Generic.List<string> { "key", "Escape" });
+		Key("Escape");
 		Assert.Equal("Main-Menu", UI.currentUI);
-		Program.Run(new System.Collections.Generic.List<string> { "key", "Escape" });
+		Key("Escape");
 		Assert.False(Active("QualityWindow"));
 
 		Send("OMControls");
@@ -209,7 +209,7 @@ public class MenuTests : GameTest
 		Assert.Equal("Database", UI.currentUI);
 		Assert.True(Active("Database"));
 		Assert.False(Active("Header"));
-		Program.Run(new System.Collections.Generic.List<string> { "key", "Escape" });
+		Key("Escape");
 		Engine.Frame(40);
 		Assert.Equal("Main-Menu", UI.currentUI);
 		Assert.False(Active("Database"));

@@ -15,7 +15,6 @@ public class MissionTests : GameTest
 
 	static BaseManager Unit(string name) { return GameObject.Find(name).GetComponent<BaseManager>(); }
 	static Camera Cam { get { return Camera.main; } }
-	static void Key(string name) { Program.Run(new List<string> { "key", name }); }
 	static string[] Menu { get { return Enumerable.Range(0, 9).Where(i => Active("ContextButton" + i)).Select(i => i + ":" + Text("ContextButton" + i)).ToArray(); } }
 
 	[Fact]
