@@ -18,6 +18,7 @@ public static class Program
   tap X Y                 a finger taps the screen at X Y
   drag X1 Y1 X2 Y2 [hold] a finger drags from one point to another (and rests there before lifting)
   click OBJECT            click a named object, then a frame
+  type OBJECT TEXT        type text into a named input field (Username, Password), as the keyboard would
   send OBJECT METHOD [ARG]  send a message to a named object, as a button would, then a frame
   load SCENE              load a scene (MainMenu, InfantryMission, SpaceShipMission)
   offline on|off          take the device off or on the network
@@ -63,6 +64,7 @@ public static class Program
 			case "tap": Tap(float.Parse(w[1]), float.Parse(w[2])); break;
 			case "drag": Drag(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4]), w.Count > 5); break;
 			case "click": Send(w[1], "OnClick", null); break;
+			case "type": Type(w[1], w.Count > 2 ? w[2] : string.Empty); break;
 			case "send": Send(w[1], w[2], w.Count > 3 ? Argument(w[3]) : null); break;
 			case "load": Engine.LoadScene(w[1]); Engine.Frame(); break;
 			case "offline": Application.internetReachability = w[1] == "on" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
@@ -109,6 +111,14 @@ public static class Program
 			else go.SendMessage(method, argument, SendMessageOptions.DontRequireReceiver);
 		});
 		Engine.Frame();
+	}
+
+	static void Type(string objectName, string text)
+	{
+		GameObject go = GameObject.Find(objectName);
+		UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+		if (input == null) Console.WriteLine("? no active input named " + objectName);
+		else input.text = text;
 	}
 
 	static void Show()

@@ -6,8 +6,9 @@ using UnityEngine;
 
 public static class Scenes
 {
-	/// The edition the Globals object is set to: "prime", "tactical" or "demo".
-	public static string Edition = "prime";
+	/// The edition the Globals object is set to, from the setting TCT_EDITION: "prime" (the
+	/// default), "tactical" or "demo".
+	public static string Edition { get { return Environment.GetEnvironmentVariable("TCT_EDITION") ?? "prime"; } }
 
 	public static void Register()
 	{

@@ -7,7 +7,7 @@ public class MainMenuManager : MonoBehaviour
 	public GameObject databaseMenu;
 	public GameObject uiRoot;
 
-	/// Signs in to the cloud store; a failure's message goes to the UI's error text.
+	/// Signs in to the cloud store; a failure opens the UI's general dialog with the server's error.
 	public void LoginToServer(string username, string password)
 	{
 		UnityThreadHelper.EnsureHelper();
@@ -16,7 +16,10 @@ public class MainMenuManager : MonoBehaviour
 			{
 				string error = t.Exception.InnerException.Message;
 				Debug.LogWarning("Login failed: " + error);
-				UnityThreadHelper.Dispatcher.Dispatch(() => uiRoot.SendMessage("ShowErrorMessage", error));
+				UnityThreadHelper.Dispatcher.Dispatch(() => {
+					uiRoot.SendMessage("ShowGeneralDialog", "loginFailed");
+					uiRoot.SendMessage("ShowErrorMessage", error);
+				});
 			}
 			else
 			{

@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("TCT_PREFS", Path.Combine(dir, "prefs.json"));
 		Environment.SetEnvironmentVariable("TCT_CLOUD_STORE", Path.Combine(dir, "cloud.json"));
 		Environment.SetEnvironmentVariable("TCT_FACEBOOK_ACCOUNT", null);
+		Environment.SetEnvironmentVariable("TCT_EDITION", null);
 		Debug.sink = (type, text) => logs.Add(type + " " + text);
 		Restart();
 	}
@@ -36,7 +37,6 @@ public abstract class GameTest : IDisposable
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		QualitySettings.SetQualityLevel(3, true);
 		BillingStore.ClearPurchaseHistory();
-		Scenes.Edition = "prime";
 		Scenes.Register();
 	}
 

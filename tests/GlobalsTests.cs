@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -36,13 +37,14 @@ public class GlobalsTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("tactical", 1000, true)]
-	[InlineData("prime", 200, true)]
-	[InlineData("demo", 200, false)]
-	public void New_player_gets_the_editions_start(string edition, int cep, bool tutorialUnlocked)
+	[InlineData("tactical", 1000, true, "Tactical Advantage Edition")]
+	[InlineData(null, 200, true, "Prime Edition")]
+	[InlineData("demo", 200, false, "Demo Edition")]
+	public void New_player_gets_the_editions_start(string edition, int cep, bool tutorialUnlocked, string label)
 	{
-		Scenes.Edition = edition;
+		Environment.SetEnvironmentVariable("TCT_EDITION", edition);
 		Boot();
+		Assert.Equal(label, Text("EditionCredits"));
 		Assert.Equal(cep, Stats.playerCEP);
 		Assert.Equal(edition == "tactical" ? 2 : 0, Stats.unlockedWeapons.Count);
 		Assert.Equal(18, Stats.playerMissionsUnlocked.Count);

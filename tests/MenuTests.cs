@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -221,9 +223,11 @@ public class MenuTests : GameTest
 	{
 		Boot();
 		Send("MMLogin");
-		GameObject.Find("Username").GetComponent<UIInput>().text = "ada";
-		GameObject.Find("Password").GetComponent<UIInput>().text = "secret";
+		Program.Run(new List<string> { "type", "Username", "ada" });
+		Program.Run(new List<string> { "type", "Password", "secret" });
 		Send("ConfirmLogin");
+		Assert.True(Active("GeneralDialog"));
+		Assert.Equal("Can't sign in.", Text("Message"));
 		Assert.Equal("invalid login parameters", UI.generalDialogErrorText.text);
 		Engine.Frame(60);
 		Assert.False(Active("LoginDialog"));
@@ -253,9 +257,9 @@ public class MenuTests : GameTest
 	[Fact]
 	public void The_demo_shows_its_end_advert_once_mission_four_is_reached()
 	{
-		Scenes.Edition = "demo";
+		Environment.SetEnvironmentVariable("TCT_EDITION", "demo");
 		Boot();
-		Stats.playerMissionsUnlocked[3] = true;
+		Send("DebugMissionUnlock");
 		OpenMissionSelect();
 		Assert.True(Active("DemoEndAd"));
 		Assert.Equal("Demo_End_Ad", GameObject.Find("DemoEndAd").GetComponent<UITexture>().mainTexture.name);
