@@ -299,6 +299,8 @@ public static class Scenes
 		hud.selectionDialogTitle = Label("SelectionDialogTitle", hud.selectionDialog);
 		hud.selectionDialogText = Label("SelectionDialogText", hud.selectionDialog);
 		hud.selectionDialogCost = Label("SelectionDialogCost", hud.selectionDialog);
+		hud.selectionDialogYesButton = Button("Yes", hud.selectionDialog);
+		hud.selectionDialogNoButton = Button("No", hud.selectionDialog);
 		hud.selectionHighlight = Make("SelectionHighlight", hudObject, false);
 		hud.shieldQuantityLabel = Label("ShieldQuantity", hudObject);
 		hud.shieldLevelLabel = Label("ShieldLevel", hudObject);

@@ -19,11 +19,20 @@ public class HUDManager : MonoBehaviour
 	public UILabel selectionDialogTitle;
 	public UILabel selectionDialogText;
 	public UILabel selectionDialogCost;
+	public GameObject selectionDialogYesButton;
+	public GameObject selectionDialogNoButton;
 	public GameObject selectionHighlight;
 	public UILabel shieldQuantityLabel;
 	public UILabel shieldLevelLabel;
 	public UILabel blasterLabel;
 	float blasterCharge = 1f;
+	SelectionDialogPanelPackage selectionDialogPackage;
+
+	void Awake()
+	{
+		UIEventListener.Get(selectionDialogYesButton).onClick += SelectionDialogYes;
+		UIEventListener.Get(selectionDialogNoButton).onClick += SelectionDialogNo;
+	}
 
 	void OnEnable()
 	{
@@ -105,8 +114,29 @@ public class HUDManager : MonoBehaviour
 		selectionDialogTitle.text = Localization.Localize(package.title);
 		selectionDialogText.text = Localization.Localize(package.description);
 		selectionDialogCost.text = package.cepAmount + " CEP";
+		selectionDialogPackage = package;
 		selectionDialog.SetActive(true);
 	}
+
+	/// Yes to a resupply: paid in CEP, added to the player's resupplies, the shuttle called and the
+	/// player saved; without the CEP nothing is spent. Either way the dialog closes.
+	void SelectionDialogYes(GameObject button)
+	{
+		if (selectionDialogPackage.panelMode == SelectionDialogPanelMode.BuyResupply)
+		{
+			if (Globals.myPlayerStats.playerCEP >= selectionDialogPackage.cepAmount)
+			{
+				Globals.myPlayerStats.playerCEP -= selectionDialogPackage.cepAmount;
+				Globals.myPlayerStats.shipResupplies++;
+				Messenger.Broadcast("level_resupply_shuttle");
+				Messenger.Broadcast("globals_save_player");
+			}
+			else ShowMessage("titleResupply", "notEnoughCEP");
+		}
+		selectionDialog.SetActive(false);
+	}
+
+	void SelectionDialogNo(GameObject button) { selectionDialog.SetActive(false); }
 
 	void SelectionHighlight(SelectionHighlightPackage package)
 	{

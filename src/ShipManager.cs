@@ -61,5 +61,6 @@ public class ShipManager : BaseManager
 	{
 		thisUnitStats.shieldUses = startShieldUses;
 		for (int i = 0; i < startQuantities.Length; i++) equippedItems[i].GetComponent<ItemStats>().itemQuantity = startQuantities[i];
+		GameObject.Find("HUDManager").GetComponent<HUDManager>().UpdateShieldQuantity(thisUnitStats.shieldUses);
 	}
 }

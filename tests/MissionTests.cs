@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -262,6 +263,42 @@ public class MissionTests : GameTest
 		Click("ContextButton2");
 		Assert.Equal(UnitOrderTypes.FocusFire, ship.currentOrder);
 		Assert.Equal("Raider", ship.currentTarget.name);
+	}
+
+	[Fact]
+	public void Buying_a_resupply_spends_cep_saves_and_its_shuttle_restores_the_shield_count()
+	{
+		Environment.SetEnvironmentVariable("TCT_EDITION", "tactical");
+		Load("SpaceShipMission");
+		Program.Tap(512, 384);
+		Click("ContextButton3");
+		Program.Tap(512, 384);
+		Click("ContextButton2");
+		Click("Yes");
+		Assert.False(Active("SelectionDialog"));
+		Assert.Equal(500, Stats.playerCEP);
+		Assert.True(LevelManager.resupplyInProgress);
+		Assert.Contains("<playerCEP>500</playerCEP>", PlayerPrefs.GetString("player", ""));
+		Click("ContextButton8");
+		Engine.Frame(300);
+		Assert.False(LevelManager.resupplyInProgress);
+		Assert.Equal("2", Text("ShieldQuantity"));
+	}
+
+	[Fact]
+	public void Without_enough_cep_a_resupply_is_refused_and_no_closes_the_dialog()
+	{
+		Load("SpaceShipMission");
+		Program.Tap(512, 384);
+		Click("ContextButton2");
+		Click("Yes");
+		Assert.Equal(Localization.Localize("notEnoughCEP"), Text("MessageText"));
+		Assert.Equal(200, Stats.playerCEP);
+		Assert.False(LevelManager.resupplyInProgress);
+		Assert.False(Active("SelectionDialog"));
+		Click("ContextButton2");
+		Click("No");
+		Assert.False(Active("SelectionDialog"));
 	}
 
 	[Fact]
