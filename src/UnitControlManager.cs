@@ -41,6 +41,7 @@ public class UnitControlManager : MonoBehaviour
 	private Vector3 selectedPoint; //this is used to simulate a target in movment when selecting dragging and a unit.	
 	private Rect selectionBoxRect;	//Rect that represents the selection box of the player when dragging a selection box in the screen.
 	private bool selectionBoxActive;	//Indication that the current action is a selection box.
+	private Texture2D selectionBoxTexture;	//White texture the selection box is drawn with, made once.
 	private BetterList<BaseManager> selectedUnitsList;	//List if the units currently selected.
 	private BetterList<GameObject> selectionBoxUnitList = new BetterList<GameObject>();	//List to check that the dragging box does not select the same unit twice.
 	private BetterList<GameObject> playerUnitsList = new BetterList<GameObject>();	//List of th eplayer's units.
@@ -359,11 +360,15 @@ public class UnitControlManager : MonoBehaviour
 	{
 		// Zero or negative thickness would draw nothing useful, so it is skipped.
 		if(thickness<=0) return; // Only if positive thickness
-		// A 1x1 white texture is made on every OnGUI call while the box is active; the colour
-		// comes from GUI.color.
-		Texture2D tex = new Texture2D(1, 1);
-		tex.SetPixel(0, 0, new Color(1, 1, 1, 1)); 
-		tex.Apply();
+		// One 1x1 white texture is made the first time the box is drawn and reused after; the
+		// colour comes from GUI.color.
+		if(selectionBoxTexture == null)
+		{
+			selectionBoxTexture = new Texture2D(1, 1);
+			selectionBoxTexture.SetPixel(0, 0, new Color(1, 1, 1, 1)); 
+			selectionBoxTexture.Apply();
+		}
+		Texture2D tex = selectionBoxTexture;
 		
 		GUI.color = col;
 		GUI.DrawTexture(new Rect(r.x, r.y, thickness, r.height), tex);
