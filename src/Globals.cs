@@ -402,10 +402,10 @@ public class Globals : MonoBehaviour {
 			if (t.IsFaulted) {
 				Debug.LogWarning("Unable to locate player on Parse " + t.Exception);
 				foreach (var e in t.Exception.InnerExceptions) {
-					ParseException parseException = (ParseException)e;
+					ParseException parseException = e as ParseException;
 					
-					Debug.Log("Error message " + parseException.Message);
-					Debug.Log("Error code: " + parseException.Code);
+					Debug.Log("Error message " + e.Message);
+					if(parseException != null) Debug.Log("Error code: " + parseException.Code);
 					
 				}
 				
@@ -731,10 +731,10 @@ public class Globals : MonoBehaviour {
 						
 						Debug.LogWarning("Creating new save on Parse as no previous save exists " + t.Exception);
 						foreach (var e in t.Exception.InnerExceptions) {
-							ParseException parseException = (ParseException)e;
+							ParseException parseException = e as ParseException;
 							
-							Debug.Log("Error message " + parseException.Message);
-							Debug.Log("Error code: " + parseException.Code);
+							Debug.Log("Error message " + e.Message);
+							if(parseException != null) Debug.Log("Error code: " + parseException.Code);
 							
 						}
 					}
