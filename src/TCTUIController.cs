@@ -178,16 +178,16 @@ public class TCTUIController : MonoBehaviour {
 			cepValueLabel.text = Globals.myPlayerStats.playerCEP.ToString();
 		}
 		
-		// Escape closes whatever is on top, in this priority: the options menu, the quality
-		// window, the controls window, then the difficulty panel. Otherwise it follows the
+		// Escape closes whatever is on top, in this priority: the quality window, the controls
+		// window, the options menu, then the difficulty panel. Otherwise it follows the
 		// back-button logic.
 		if(Input.GetKeyUp(KeyCode.Escape)) {
-			if(currentUI == "Options-Menu"){
-				OMBack();	
-			}else if(QualityWindow.activeSelf) {
+			if(QualityWindow.activeSelf) {
 				QualityWindow.SetActive(false);
 			}else if(controlsWindow.activeSelf) {
 				controlsWindow.SetActive(false);
+			}else if(currentUI == "Options-Menu"){
+				OMBack();	
 			}else if(difficultySelectPanel.activeSelf) {
 				difficultySelectPanel.SetActive(false);
 				openMainMenu();

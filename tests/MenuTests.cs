@@ -150,9 +150,10 @@ public class MenuTests : GameTest
 		Assert.Equal(4, Globals.qualityLevel);
 		Assert.Equal(new[] { false, false, true }, UI.QualityButtonCheckmarks.Select(c => c.enabled));
 		Key("Escape");
-		Assert.Equal("Main-Menu", UI.currentUI);
-		Key("Escape");
 		Assert.False(Active("QualityWindow"));
+		Assert.Equal("Options-Menu", UI.currentUI);
+		Key("Escape");
+		Assert.Equal("Main-Menu", UI.currentUI);
 
 		Send("OMControls");
 		Send("ControlTouchSelected");
