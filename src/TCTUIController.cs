@@ -129,7 +129,7 @@ public class TCTUIController : MonoBehaviour {
 		SpecifyMainMenu();
 		
 		titleScript = UITitles.GetComponent<HeaderController>();
-		charController = CharacterUI.GetComponent<CharSelectController>() as CharSelectController;
+		charController = CharacterUI.GetComponent<CharSelectController>();
 		
 		backButton.isEnabled = BackButtonEnabled;
 	
@@ -842,7 +842,7 @@ public class TCTUIController : MonoBehaviour {
 			if((skirmishSelected && Globals.missions[i].isSkirmish) || (!skirmishSelected && !Globals.missions[i].isSkirmish)) {
 				GameObject clone = NGUITools.AddChild(missionMenuGrid.gameObject, missionMenuItemPrefab);
 				clone.name = i.ToString("00");
-				MissionItem script = clone.GetComponent<MissionItem>() as MissionItem;
+				MissionItem script = clone.GetComponent<MissionItem>();
 				script.myMission = Globals.missions[i];
 				script.missionUnlocked = Globals.myPlayerStats.playerMissionsUnlocked[i];
 				script.missionCompleted = Globals.myPlayerStats.playerMissionsCompleted[i];
@@ -1032,7 +1032,7 @@ public class TCTUIController : MonoBehaviour {
 		
 		BetterList<WeaponStats> weaponList = new BetterList<WeaponStats>();
 		foreach(GameObject weaponItem in Globals.weaponModels.Values) {
-			WeaponStats stats = weaponItem.GetComponent<WeaponStats>() as WeaponStats;
+			WeaponStats stats = weaponItem.GetComponent<WeaponStats>();
 			// Only weapons flagged for player characters are passed to character select.
 			if(stats.playerCharacterWeapon) {
 				weaponList.Add(stats);

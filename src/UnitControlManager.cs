@@ -336,7 +336,7 @@ public class UnitControlManager : MonoBehaviour
 			// Guards the shield ratio against division by zero for ships without shields.
 			if(playerShipManager.thisUnitStats.maxShieldHP > 0)
 			{
-				hudManager.UpdateShieldLevel((float)playerShipManager.thisUnitStats.currentShieldHP/(float)playerShipManager.thisUnitStats.maxShieldHP);
+				hudManager.UpdateShieldLevel((float)playerShipManager.thisUnitStats.currentShieldHP/playerShipManager.thisUnitStats.maxShieldHP);
 			}
 		}
 	}
@@ -2083,14 +2083,14 @@ public class UnitControlManager : MonoBehaviour
 		//Don't do this on indoor levels, the radius is too great for
 		//smaller indoor levels and will cause the units to reach across walls:
 		
-		float mySquaredRadius = radiusX * (float)numOfUnits;
+		float mySquaredRadius = radiusX * numOfUnits;
 		// Compared against squared distance, so points must lie more than 2 units apart.
 		float spawnMargins = 4.0f;
 		if(LevelManager.isIndoorLevel)
 		{
 			// Indoor levels shrink the scatter radius by 1.3 so points stay inside rooms, e.g. 4
 			// units give ±3.08 instead of ±4.
-			mySquaredRadius = (radiusX/1.3f) * (float)numOfUnits;
+			mySquaredRadius = (radiusX/1.3f) * numOfUnits;
 		}
 		//Give stealth the heads up:
 		if(stealth)

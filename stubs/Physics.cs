@@ -49,7 +49,7 @@ namespace UnityEngine
 			float disc = b * b - c;
 			if (disc < 0) return null;
 			float t = -b - (float)Math.Sqrt(disc);
-			return t >= 0 ? t : (float?)null;
+			return t >= 0 ? t : null;
 		}
 
 		internal override bool Overlaps(Vector3 point, float r)
@@ -76,7 +76,7 @@ namespace UnityEngine
 				tMin = Math.Max(tMin, Math.Min(t1, t2));
 				tMax = Math.Min(tMax, Math.Max(t1, t2));
 			}
-			return tMax >= tMin && tMin >= 0 ? tMin : (float?)null;
+			return tMax >= tMin && tMin >= 0 ? tMin : null;
 		}
 
 		internal override bool Overlaps(Vector3 point, float r)
