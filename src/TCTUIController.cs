@@ -503,8 +503,6 @@ public class TCTUIController : MonoBehaviour {
 		setCurrentUI("Database");
 		PlayAnimation(false, "mainMenu_intro", MenuMain.animation);
 		
-		Vector3 offset = new Vector3(0,30,0);
-		
 		this.toggleBackButton();
 		
 		
@@ -1102,7 +1100,6 @@ public class TCTUIController : MonoBehaviour {
 					setCurrentUI("Character-Select");
 					break;
 			case "Database":
-					Vector3 offset = new Vector3(0,30,0);
 					toggleBackButton();
 					setCurrentUI("Main-Menu");
 					openMainMenu();

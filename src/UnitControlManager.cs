@@ -929,7 +929,6 @@ public class UnitControlManager : MonoBehaviour
 			}	
 			LayerMask coverLayerMask = (1 << Globals.layerCover);
 			LayerMask enemyLayerMask = (1 << Globals.layerEnemyUnit) + (1 << Globals.layerItem);
-			bool isCover = false;
 			Color endlineColor = Color.green;
 			RaycastHit tapHit;
 			UnitOrderTypes endLineOrder = UnitOrderTypes.Move;
@@ -2316,7 +2315,6 @@ public class UnitControlManager : MonoBehaviour
 		//Pos is on a touch screen so spherecast:
 		spherecastSize /= 2;
 		Ray ray = Camera.main.ScreenPointToRay(screenPos);
-		RaycastHit hit;
 		LayerMask layerMask = (1 << Globals.layerEnemyUnit) + (1 << Globals.layerPlayerUnit);
 		RaycastHit[] hits = Physics.SphereCastAll(ray, spherecastSize, Mathf.Infinity, layerMask);
 		if(hits.Length > 0)
