@@ -901,10 +901,10 @@ public class TCTUIController : MonoBehaviour {
 		// it.
 		resetDialogWindow.GetComponent<UIControlManager>().disableControls();
 		GameObject dialogue = resetDialogWindow.transform.FindChild("Dialogue").gameObject;
-		TweenAlpha d1 = TweenAlpha.Begin(dialogue, 0.5f, 0f);
-		d1.method = UITweener.Method.EaseOut;		
-		d1.eventReceiver = this.gameObject;
-		d1.callWhenFinished = "DeactivateReset";
+		TweenAlpha tweenAlpha = TweenAlpha.Begin(dialogue, 0.5f, 0f);
+		tweenAlpha.method = UITweener.Method.EaseOut;		
+		tweenAlpha.eventReceiver = this.gameObject;
+		tweenAlpha.callWhenFinished = "DeactivateReset";
 	}
 	
 	void DeactivateReset() {

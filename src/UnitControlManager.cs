@@ -2082,14 +2082,14 @@ public class UnitControlManager : MonoBehaviour
 		//Don't do this on indoor levels, the radius is too great for
 		//smaller indoor levels and will cause the units to reach across walls:
 		
-		float mySquaredRadius = radiusX * numOfUnits;
+		float scatterRadius = radiusX * numOfUnits;
 		// Compared against squared distance, so points must lie more than 2 units apart.
 		float spawnMargins = 4.0f;
 		if(LevelManager.isIndoorLevel)
 		{
 			// Indoor levels shrink the scatter radius by 1.3 so points stay inside rooms, e.g. 4
 			// units give ±3.08 instead of ±4.
-			mySquaredRadius = (radiusX/1.3f) * numOfUnits;
+			scatterRadius = (radiusX/1.3f) * numOfUnits;
 		}
 		//Give stealth the heads up:
 		if(stealth)
@@ -2164,9 +2164,9 @@ public class UnitControlManager : MonoBehaviour
 				for(int p=0; p < maxAttempts; p++)
 				{
 					//Generate spawn spot for this unit:
-					spawnPoint = new Vector3(lastEndWorldPos.x + UnityEngine.Random.Range(-mySquaredRadius,mySquaredRadius), 
+					spawnPoint = new Vector3(lastEndWorldPos.x + UnityEngine.Random.Range(-scatterRadius,scatterRadius), 
 					                         lastEndWorldPos.y ,
-					                         lastEndWorldPos.z + UnityEngine.Random.Range(-mySquaredRadius,mySquaredRadius));
+					                         lastEndWorldPos.z + UnityEngine.Random.Range(-scatterRadius,scatterRadius));
 					bool foundSpawnOverlap = false;
 					foreach(Vector3 point in spawnPoints)
 					{
